@@ -43,7 +43,7 @@ namespace GALLANIX.WebHandler.AlertProcessor
         /// </summary>
         internal bool isDirectory = false;
         /// <summary>
-        /// Read by ProcessAlert to skip the browse link. Nothing in this class assigns it.
+        /// Read by ProcessAlert to skip the browse link. Set by GetMessageIDAndParamsForOp for deletes.
         /// </summary>
         internal bool isDeleteActivity = false;
         string versionGuid = "";
@@ -550,12 +550,14 @@ namespace GALLANIX.WebHandler.AlertProcessor
                     messageParams.Add(userName);
                     messageParams.Add(shareName);
                     isDirectory=true;
+                    isDeleteActivity=true;
                     break;
                 case ApiMsg.EdgeActivityType.EdgeEntityDeletedFile:
                     messageId =  0x23000CA6;
                     messageParams.Add(fileName);
                     messageParams.Add(userName);
                     messageParams.Add(shareName);
+                    isDeleteActivity=true;
                     break;
                 case ApiMsg.EdgeActivityType.EdgeEntityRemoved:
                     messageId =  0x23000CAA;
