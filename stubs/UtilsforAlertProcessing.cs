@@ -6,6 +6,7 @@ using CvEntitiesMsg;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -51,7 +52,8 @@ namespace GALLANIX.WebHandler.AlertClient
             {
                 WriteIndented = true,
                 IncludeFields = true,
-                DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull
+                DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull,
+                Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
             }));
         }
     }
