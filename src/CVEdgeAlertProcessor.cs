@@ -22,8 +22,8 @@ namespace GALLANIX.WebHandler.AlertProcessor
     {
         /// <summary>
         /// These fields are filled per alert by ValidateDetectedAlertInfo and SetShareEntityInfo
-        /// and read by ProcessAlert. A property missing from a later alert leaves the value from an
-        /// earlier alert on the same instance.
+        /// and read by ProcessAlert. ValidateDetectedAlertInfo clears its own fields first, so a
+        /// property missing from a later alert keeps no value from an earlier alert.
         /// </summary>
         string fileName = "";
         string userName = "";
@@ -37,9 +37,9 @@ namespace GALLANIX.WebHandler.AlertProcessor
         string parentGuid = "";
         bool isDirectoryShare = false;
         /// <summary>
-        /// Set to true only by the activity-type switches, for folder variants. It is never reset
-        /// to false here, so it must be set before the browse guid and the "Folder"/"File" word are
-        /// chosen.
+        /// Cleared by ValidateDetectedAlertInfo and set to true by the activity-type switches, for
+        /// folder variants, so it must be set before the browse guid and the "Folder"/"File" word
+        /// are chosen.
         /// </summary>
         internal bool isDirectory = false;
         /// <summary>
@@ -60,8 +60,8 @@ namespace GALLANIX.WebHandler.AlertProcessor
         static string webConsoleUrl = "";
         static object lockObj = new object();
         /// <summary>
-        /// Shared by all instances. Once it is non-empty, UpdateAdminEmailUrlInCache never
-        /// refreshes it, even after the cache entry expires.
+        /// Shared by all instances. UpdateAdminEmailUrlInCache looks it up again once the
+        /// 15-minute cache entry expires.
         /// </summary>
         internal static string adminEmail = "";
 
@@ -221,14 +221,17 @@ namespace GALLANIX.WebHandler.AlertProcessor
                 alertDetails.tokVal.Add(tokVal);
                 
                 //Populate digested fields
+                int digestMessageId = 0;
+                List<string> digestMessageParams = new List<string>();
+                this.GetMessageIDAndParamsForOpForDigest(ref digestMessageId, ref digestMessageParams);
                 tokVal = new TokenValueStruct();
                 tokVal.tokenId = 1241515284;
                 tokVal.valuesParameterized = new List<MessageForToken>();
                 tokVal.valuesParameterized.Add(new MessageForToken());
-                tokVal.valuesParameterized[0].messageId = messageid;
+                tokVal.valuesParameterized[0].messageId = digestMessageId;
 
                 tokVal.valuesParameterized[0].messageParams = new List<AuditArgumentInfoXML>();
-                tokVal.valuesParameterized[0].messageParams.AddRange(messageParams.Select(x => new AuditArgumentInfoXML
+                tokVal.valuesParameterized[0].messageParams.AddRange(digestMessageParams.Select(x => new AuditArgumentInfoXML
                 { type = 11, stringArg = x}));
                 alertDetails.tokVal.Add(tokVal);
             }
@@ -361,6 +364,11 @@ namespace GALLANIX.WebHandler.AlertProcessor
                     alertInfo.properties[CvAlertPropertyType.EdgeActivityType], detectedAlertId);
                 return false;
             }
+
+            // Per-alert state starts empty, so nothing is left from an earlier alert. The share name
+            // and id come from SetShareEntityInfo and are kept.
+            fileName = userName = oldFileName = parentName = shareBrowseUrl = entityGuid = parentGuid = versionGuid = "";
+            isDirectoryShare = isDirectory = isDeleteActivity = false;
            
             // The remaining properties are optional. A key that is present but null is copied as
             // null, and the IsNullOrEmpty checks in ProcessAlert treat that like a missing value.
@@ -411,21 +419,22 @@ namespace GALLANIX.WebHandler.AlertProcessor
                 return;
             }
 
-            // The fetch runs outside the lock. Only the trimming is serialized.
-            webConsoleUrl = UtilsforAlertProcessing.GetWebconsoleUrl();
+            // The fetch runs outside the lock. Only the trimming is serialized, and the shared
+            // value is set only once trimmed, so no other thread reads the uncut URL.
+            string url = UtilsforAlertProcessing.GetWebconsoleUrl();
 
             lock (lockObj)
             {
-                if (!string.IsNullOrEmpty(webConsoleUrl))
+                if (!string.IsNullOrEmpty(url))
                 {
-                    int index = webConsoleUrl.IndexOf("/webconsole");
+                    int index = url.IndexOf("/webconsole");
                     // The text is cut only when "/webconsole" appears after position 0. A value
                     // starting with it, or not containing it, is kept whole.
                     if (index > 0)
-                        webConsoleUrl = webConsoleUrl.Substring(0, index);
+                        url = url.Substring(0, index);
                     
                 }
-                
+                webConsoleUrl = url;
             }
             
         }
@@ -464,11 +473,11 @@ namespace GALLANIX.WebHandler.AlertProcessor
                 return;
             }
             
-            // The emptiness check inside the lock keeps concurrent callers from issuing duplicate
+            // The cache check inside the lock keeps concurrent callers from issuing duplicate
             // lookups once one has stored a value.
             lock (lockObj)
             {
-                if (string.IsNullOrEmpty(adminEmail))
+                if (qCache.Get(cKey) == null)
                 {
                     //populate alert details request
                     ApiMsg.NTGetAlertNotifDetailsReq alertReq = new ApiMsg.NTGetAlertNotifDetailsReq();

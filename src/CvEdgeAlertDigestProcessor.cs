@@ -189,7 +189,7 @@ namespace GALLANIX.WebHandler.AlertProcessor {
                         // messageIdKey and paramMsgs are filled by the processor; each parameter
                         // is passed as a string argument of type 11.
                         edgeAlertProcessor.GetMessageIDAndParamsForOpForDigest(ref messageIdKey, ref paramMsgs);
-                        shareActivity.performedBy = item.user.userName ;
+                        shareActivity.performedBy = item.user?.userName ;
                         shareActivity.message = new MessageForToken();
                         shareActivity.message.messageId = messageIdKey;
                         shareActivity.message.messageParams = new List<AuditArgumentInfoXML>();

@@ -79,6 +79,8 @@ namespace AlertProcessor.Tests
 
             Assert.Equal(0x23000CA4, tokens.Single(t => t.tokenId == 1241515249).valuesParameterized[0].messageId);
             Assert.Equal(new[] { "plan.docx", "alice", "R&D" }, Params(tokens, 1241515249));
+            Assert.Equal(0x23000D59, tokens.Single(t => t.tokenId == 1241515284).valuesParameterized[0].messageId);
+            Assert.Equal(new[] { "plan.docx" }, Params(tokens, 1241515284));
             Assert.Equal(new[] { "File", "http://localhost/webconsole/browse/MyDrive.do?shareFolderId=12&path=parent-guid", "plan.docx" },
                 Params(tokens, 1241515267));
             Assert.Equal("admin@example.com", tokens.Single(t => t.tokenId == 1241515253).tokenValueList.Single());
@@ -90,6 +92,7 @@ namespace AlertProcessor.Tests
             DetectedAlertsInfo created = Alert("EdgeEntityCreatedFile", "true");
             created.genericEntities.Add(new GenericEntity { userId = 9, shareId = 0 });
             DetectedAlertsInfo renamed = Alert("EdgeEntityRenamed", "true");
+            renamed.user = null;
             CvEdgeAlertDigestProcessor digest = Digest();
             digest.UpdateDigestData(created, created.genericEntities);
             digest.UpdateDigestData(renamed, renamed.genericEntities);
@@ -103,6 +106,7 @@ namespace AlertProcessor.Tests
             Assert.Equal("<a href=\"http://localhost/webconsole/browse/MyDrive.do?shareFolderId=12&amp;path=/sync/rnd\" style=\"color: #3366ff;\">R&amp;D Projects</a>",
                 share.shareEntity.syncWebFolderName);
             Assert.Equal(new[] { 0x23000D59, 0x23000D63 }, share.shareActivities.Select(a => a.message.messageId));
+            Assert.Equal(new[] { "alice", null }, share.shareActivities.Select(a => a.performedBy));
         }
 
         [Fact]
@@ -137,6 +141,21 @@ namespace AlertProcessor.Tests
             Assert.Equal(new[] { kind, "http://localhost/webconsole/browse/MyDrive.do?shareFolderId=12&path=" + browseGuid, "plan.docx" },
                 Params(tokens, 1241515267));
             Assert.Equal(isFile, tokens.Single(t => t.tokenId == 1241515281).tokenValueList.Single());
+        }
+
+        [Fact]
+        public void FileAlertAfterFolderDeleteOnSameProcessorKeepsNothingFromIt()
+        {
+            CvEdgeAlertProcessor processor = new CvEdgeAlertProcessor();
+            processor.SetShareEntityInfo(recipient);
+            processor.ProcessAlert(Alert("EdgeEntityDeleted", "true"));
+            DetectedAlertsInfo created = Alert("EdgeEntityCreatedFile", "true");
+            created.properties.Remove(CvAlertPropertyType.EdgeFileActivityOldFileName);
+            List<TokenValueStruct> tokens = processor.ProcessAlert(created).tokVal;
+
+            Assert.Equal(new[] { "File", "http://localhost/webconsole/browse/MyDrive.do?shareFolderId=12&path=parent-guid", "plan.docx" },
+                Params(tokens, 1241515267));
+            Assert.DoesNotContain(tokens, t => t.tokenId == 1241515283);
         }
 
         [Fact]
