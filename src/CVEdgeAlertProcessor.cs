@@ -482,7 +482,7 @@ namespace GALLANIX.WebHandler.AlertProcessor
                     //populate alert details request
                     ApiMsg.NTGetAlertNotifDetailsReq alertReq = new ApiMsg.NTGetAlertNotifDetailsReq();
 
-                    alertReq.alertTypeId = 0x48;
+                    alertReq.alertTypeId = (int)CVGuiMsg.ALERT_TYPE_ID.CV_GUI_SUPERIOR_FILE_SYNC_ALERT;
                     //populate alert details response
                     ApiMsg.NTGetAlertNotifDetailsResp alertResp = UtilsforAlertProcessing.GetAlertDetailsForNotif(alertReq);
                     if (alertResp != null)
