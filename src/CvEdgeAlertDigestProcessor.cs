@@ -79,9 +79,8 @@ namespace GALLANIX.WebHandler.AlertProcessor {
                 detectedAlertsData.tokVal = new List<TokenValueStruct>();
 
                 // The recipient token carries the user id, not an address.
-                int messageId = (int)GuiMessagesID.EMAIL_TO;
                 TokenValueStruct recipientDetails = new TokenValueStruct();
-                recipientDetails.tokenId = messageId;
+                recipientDetails.tokenId = (int)GuiMessagesID.EMAIL_TO;
                 recipientDetails.tokenValueList = new List<string>();
                 recipientDetails.tokenValueList.Add(userId.ToString());
                 detectedAlertsData.tokVal.Add(recipientDetails);
@@ -237,7 +236,7 @@ namespace GALLANIX.WebHandler.AlertProcessor {
                 // appear for many users and many shares, and adding it twice for the same pair
                 // lists it twice in the digest.
                 if (!userShareActivityMap.ContainsKey(item.userId))
-                    userShareActivityMap.Add((int)item.userId, new Dictionary<int, List<AlertClient.Model.DetectedAlertsInfo>>());
+                    userShareActivityMap.Add(item.userId, new Dictionary<int, List<AlertClient.Model.DetectedAlertsInfo>>());
                 if (!userShareActivityMap[item.userId].ContainsKey(shareId))
                     userShareActivityMap[item.userId].Add(shareId, new List<AlertClient.Model.DetectedAlertsInfo>());
                 userShareActivityMap[item.userId][shareId].Add(alertInfo);
