@@ -90,7 +90,6 @@ namespace GALLANIX.WebHandler.AlertProcessor
         public override DetectedAlertsDataDetails ProcessAlert(DetectedAlertsInfo alertInfo)
         {
             EvEventManaged logger = new EvEventManaged();
-            string auditCode = string.Empty;
             DetectedAlertsDataDetails alertDetails = new DetectedAlertsDataDetails();
             alertDetails.tokVal = new List<TokenValueStruct>();
 
